@@ -1,0 +1,6 @@
+namespace peldavik.windows.dzfp.Contract.Models
+{
+    public class InvoiceHis
+    {
+    }
+}
