@@ -108,7 +108,7 @@ namespace peldavik.windows.dzfp.Common.Helpers
         public static string FindDBFile(string strPath, string strNsrsbh)
         {
             equipmentType equipmentType = AppConfigHelper.GetInstance().SoftFolderType(strPath);
-            if (equipmentType == peldavik.windows.dzfp.Common.Helpers.equipmentType.None)
+            if (equipmentType == peldavik.windows.dzfp.Common.equipmentType.NONE)
             {
                 logger.Info("目录不是航信盘和百旺盘或已损坏，未找到对应的主程序文件");
                 return "";
@@ -119,7 +119,7 @@ namespace peldavik.windows.dzfp.Common.Helpers
                 strPath += "\\";
             }
 
-            if (equipmentType == peldavik.windows.dzfp.Common.Helpers.equipmentType.HX)
+            if (equipmentType == peldavik.windows.dzfp.Common.equipmentType.HX)
             {
                 string strPattern = strNsrsbh;
                 try
@@ -151,7 +151,7 @@ namespace peldavik.windows.dzfp.Common.Helpers
                 return "";
             }
 
-            if (equipmentType == peldavik.windows.dzfp.Common.Helpers.equipmentType.BW)
+            if (equipmentType == peldavik.windows.dzfp.Common.equipmentType.BW)
             {
                 string arg = "";
                 try
