@@ -26,7 +26,8 @@ static class Program
         var config = AppConfigHelper.GetInstance();
 
         config.SaveSettings(new Settings { IpAddress = "einvoice.local", Port = "8080" });
-        Console.WriteLine("network: " + config.GetSettings().IpAddress + ":" + config.GetSettings().Port);
+        var network = config.GetSettings();
+        Console.WriteLine("network: " + network.IpAddress + ":" + network.Port);
         Console.WriteLine("base url: " + config.GetBaseUrl());
 
         var hx = Path.Combine(work, "hx");
@@ -44,7 +45,8 @@ static class Program
         config.SaveSettings(new InvoiceSetting { Nsrsbh = nsrsbh });
         config.SaveSettings(new InvoiceSetting { Nsrsbh = nsrsbh, BillstationCode = "B1", SoftFolder = hx });
         Console.WriteLine("invoice setting: " + config.Setting.Nsrsbh + " " + config.Setting.SoftFolder);
-        Console.WriteLine("enable: " + config.GetEnableSettings().KillBw + " " + config.GetEnableSettings().EnableSetVolume);
+        var enable = config.GetEnableSettings();
+        Console.WriteLine("enable: " + enable.KillBw + " " + enable.EnableSetVolume);
         config.SaveFPRemainLimitWarnInfo(new List<RemainLimitWarnInfo> { new RemainLimitWarnInfo() });
         Console.WriteLine("warnings: " + config.GetFPRemainLimitWarnInfo().Count);
 
