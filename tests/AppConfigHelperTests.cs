@@ -148,8 +148,8 @@ namespace peldavik.windows.dzfp.Common.Tests
                 new PrinterSetting { Name = "laserjet pro", Top = 3, Left = 4 }
             };
             var point = config.GetPrinterOffset("HP LaserJet Pro M404");
-            Assert.Equal(3, point.X);
-            Assert.Equal(4, point.Y);
+            Assert.Equal(4, point.X);
+            Assert.Equal(3, point.Y);
             Assert.Equal(0, config.GetPrinterOffset("Epson").X);
             Assert.Equal(0, config.GetPrinterOffset("").X);
         }

@@ -361,7 +361,7 @@ namespace peldavik.windows.dzfp.Common.Helpers
             // settings file again.
             if (string.IsNullOrEmpty(strPort)) strPort = AppConfigHelper.GetInstance().GetSettings().Port;
             if (string.IsNullOrEmpty(strDomain)) strDomain = AppConfigHelper.GetInstance().GetSettings().IpAddress;
-            if (strDomain.Substring(strDomain.Length - 1, 1).Equals("/"))
+            if (strDomain.EndsWith("/", StringComparison.Ordinal))
             {
                 strDomain = strDomain.Substring(0, strDomain.Length - 1);
             }
@@ -411,8 +411,8 @@ namespace peldavik.windows.dzfp.Common.Helpers
                 // printer name.
                 if(strPrinter.ToUpper().IndexOf(setting.Name.ToUpper()) > -1)
                 {
-                    point.X = setting.Top;
-                    point.Y = setting.Left;
+                    point.X = setting.Left;
+                    point.Y = setting.Top;
                     logger.Info("setting.Top:" + setting.Top.ToString() + ",setting.Left"+ setting.Left.ToString());
                     break;
                 }
