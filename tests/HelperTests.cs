@@ -23,6 +23,8 @@ namespace peldavik.windows.dzfp.Common.Tests
             Assert.Equal("北京", AreaUtils.getAreaNameByNsrsbh("99990000123456789"));
             Assert.Equal("11", AreaUtils.getAreaCodeByNsrsbh("12100000400012502M"));
             Assert.Equal("北京", AreaUtils.getAreaNameByNsrsbh(""));
+            Assert.Equal("北京", AreaUtils.getAreaNameByNsrsbh("4403"));
+            Assert.Equal("11", AreaUtils.getAreaCodeByNsrsbh("4403"));
         }
 
         [Fact]

@@ -25,7 +25,7 @@ namespace peldavik.windows.dzfp.Common.Helpers
             {
                 return SPECIAL_NSRSBH[nsrsbh];
             }
-            if (nsrsbh.Substring(0, 8).Equals("12100000"))
+            if (nsrsbh.StartsWith("12100000", StringComparison.Ordinal))
             {
                 return "北京";
             }
@@ -68,23 +68,24 @@ namespace peldavik.windows.dzfp.Common.Helpers
             }
             int len = nsrsbh.Length;
             string code = "";
+            string name = null;
             if (SPECIAL_NSRSBH.ContainsKey(nsrsbh))
             {
                 return "11";
             }
-            if (nsrsbh.Substring(0, 8).Equals("12100000"))
+            if (nsrsbh.StartsWith("12100000", StringComparison.Ordinal))
             {
                 return "11";
             }
             if (len == 15)
             {
                 code = nsrsbh.Substring(0, 4);
-                var name = AreaCodeEnum.getNameByCode(code);
+                name = AreaCodeEnum.getNameByCode(code);
             }
             else if (len == 18)
             {
                 code = nsrsbh.Substring(2, 4);
-                var name = AreaCodeEnum.getNameByCode(code);
+                name = AreaCodeEnum.getNameByCode(code);
                 // The middle four are replaced by the first four only when neither they nor their
                 // first two characters have a name.
                 if (string.IsNullOrEmpty(name))
@@ -96,9 +97,9 @@ namespace peldavik.windows.dzfp.Common.Helpers
             else if (len == 20)
             {
                 code = nsrsbh.Substring(0, 4);
-                var name = AreaCodeEnum.getNameByCode(code);
+                name = AreaCodeEnum.getNameByCode(code);
             }
-            if (string.IsNullOrEmpty(code))
+            if (string.IsNullOrEmpty(name))
             {
                 return "11"; //未取到区域名称默认返回北京，兼容发票区域字段没传值工具校验通不过
             }
