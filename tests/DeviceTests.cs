@@ -56,6 +56,9 @@ namespace peldavik.windows.dzfp.Common.Tests
             var bw = BwFolder("kp.exe", "661234567890.dat");
             config.Setting = new InvoiceSetting { SoftFolder = bw };
             Assert.Equal(bw + "\\" + Nsrsbh + "\\661234567890.dat", DBHelper.FindDBFile(bw, Nsrsbh));
+            var bw2 = BwFolder("newskkp.exe", "661234567890_V2.dat");
+            config.Setting = new InvoiceSetting { SoftFolder = bw2 };
+            Assert.Equal(bw2 + "\\" + Nsrsbh + "\\661234567890_V2.dat", DBHelper.FindDBFile(bw2, Nsrsbh));
 
             Assert.Equal("", DBHelper.FindDBFile(TestFolders.NewFolder(), Nsrsbh));
             config.Setting = new InvoiceSetting { SoftFolder = TestFolders.NewFolder() };

@@ -87,7 +87,9 @@ namespace peldavik.windows.dzfp.Common.Helpers
                 string taxCode = hx.TaxCode;
                 string machineNumber = hx.MachineNumber;
                 var keyPath = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\fwkp.exe\" + taxCode + "." + machineNumber;
-                string keyValue = Registry.LocalMachine.OpenSubKey(keyPath)?.GetValue("Path")?.ToString();
+                string keyValue;
+                using (var key = Registry.LocalMachine.OpenSubKey(keyPath))
+                    keyValue = key?.GetValue("Path")?.ToString();
                 if (!string.IsNullOrEmpty(keyValue))
                 {
                     keyValue = keyValue.EndsWith(@"\") ? keyValue + @"Bin\skfpdb.db" : keyValue + @"\Bin\skfpdb.db";
@@ -164,7 +166,7 @@ namespace peldavik.windows.dzfp.Common.Helpers
                         logger.Info("bw.Skpbh为空");
                         return null;
                     }
-                    arg = skpbh + ".dat";
+                    arg = skpbh + (ConfigFileHelper.IsNewBW2(strPath) ? "_V2.dat" : ".dat");
                 }
                 catch (Exception ex2)
                 {
