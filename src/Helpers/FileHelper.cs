@@ -101,7 +101,8 @@ namespace peldavik.windows.dzfp.Common.Helpers
 
                     if (directoryName.Length > 0)
                     {
-                        firstLevelFileDir = directoryName + "\\";
+                        if (firstLevelFileDir == "")
+                            firstLevelFileDir = directoryName.Split('/', '\\')[0] + "\\";
                         Directory.CreateDirectory(unZipDir + directoryName);
                     }
 

@@ -17,7 +17,7 @@ namespace peldavik.windows.dzfp.Common.Helpers
         /// <returns>如果已安装, 则返回true; 否则返回false</returns>
         public static bool IsFontInstalled(string name = "OCR A Extended")
         {
-            InstalledFontCollection installedFontCollection = new InstalledFontCollection();
+            using (InstalledFontCollection installedFontCollection = new InstalledFontCollection())
             foreach (System.Drawing.FontFamily fontFamily in installedFontCollection.Families)
             {
                 if (name.Equals(fontFamily.Name, StringComparison.CurrentCultureIgnoreCase))
@@ -52,6 +52,7 @@ namespace peldavik.windows.dzfp.Common.Helpers
                 else
                 {
                     logger.Info("未找到" + sourceFontsPath);
+                    return false;
                 }
             }
             catch (Exception ex)
