@@ -17,11 +17,9 @@ namespace peldavik.windows.dzfp.Common.Helpers
             {
                 return null;
             }
-            DirectoryInfo path;
-            Regex regex;
+            DirectoryInfo path = new DirectoryInfo(strPath);
+            Regex regex = new Regex(strRegex);
             FileSystemInfo[] fileSystemInfos;
-            path = new DirectoryInfo(strPath);
-            regex = new Regex(strRegex);
             try
             {
                 fileSystemInfos = path.GetFileSystemInfos();
@@ -32,8 +30,7 @@ namespace peldavik.windows.dzfp.Common.Helpers
                 return null;
             }
 
-            FileSystemInfo[] array = fileSystemInfos;
-            foreach (FileSystemInfo fileSystemInfo in array)
+            foreach (FileSystemInfo fileSystemInfo in fileSystemInfos)
             {
                 if (regex.IsMatch(fileSystemInfo.Name))
                 {
@@ -109,8 +106,8 @@ namespace peldavik.windows.dzfp.Common.Helpers
 
         public static string FindDBFile(string strPath, string strNsrsbh)
         {
-            equipmentType equipmentType = AppConfigHelper.GetInstance().SoftFolderType(strPath);
-            if (equipmentType == peldavik.windows.dzfp.Common.equipmentType.NONE)
+            equipmentType softFolderType = AppConfigHelper.GetInstance().SoftFolderType(strPath);
+            if (softFolderType == equipmentType.NONE)
             {
                 logger.Info("目录不是航信盘和百旺盘或已损坏，未找到对应的主程序文件");
                 return "";
@@ -121,13 +118,13 @@ namespace peldavik.windows.dzfp.Common.Helpers
                 strPath += "\\";
             }
 
-            if (equipmentType == peldavik.windows.dzfp.Common.equipmentType.HX)
+            if (softFolderType == equipmentType.HX)
             {
                 string strPattern = strNsrsbh;
                 try
                 {
-                    Hxzt.HX hX = Hxzt.HX.CreateInstance(strPath);
-                    string machineNumber = hX.MachineNumber;
+                    Hxzt.HX hx = Hxzt.HX.CreateInstance(strPath);
+                    string machineNumber = hx.MachineNumber;
                     strPattern = strPattern + "." + machineNumber;
                     logger.Info("regPattern:" + strPattern);
                 }
@@ -139,46 +136,46 @@ namespace peldavik.windows.dzfp.Common.Helpers
 
                 if (strPattern != null)
                 {
-                    string text = strPath + strPattern + "\\Bin\\" + GetHXDbName(strPath);
-                    if (File.Exists(text))
+                    string hxDbFilePath = strPath + strPattern + "\\Bin\\" + GetHXDbName(strPath);
+                    if (File.Exists(hxDbFilePath))
                     {
-                        logger.Info(string.Format("HXDbFilePath:{0}", text));
-                        return text;
+                        logger.Info(string.Format("HXDbFilePath:{0}", hxDbFilePath));
+                        return hxDbFilePath;
                     }
 
-                    logger.Info(string.Format("未找到数据库文件{0}", text));
+                    logger.Info(string.Format("未找到数据库文件{0}", hxDbFilePath));
                     return "";
                 }
 
                 return "";
             }
 
-            if (equipmentType == peldavik.windows.dzfp.Common.equipmentType.BW)
+            if (softFolderType == equipmentType.BW)
             {
-                string arg = "";
+                string dbFileName = "";
                 try
                 {
                     logger.Info("AppConfigHelper.GetInstance().Setting.SoftFolder：" + AppConfigHelper.GetInstance().Setting.SoftFolder);
-                    BW bW = Hxzt.BW.CreateInstance(AppConfigHelper.GetInstance().Setting.SoftFolder);
-                    string skpbh = bW.Skpbh;
+                    BW bw = Hxzt.BW.CreateInstance(AppConfigHelper.GetInstance().Setting.SoftFolder);
+                    string skpbh = bw.Skpbh;
                     if (string.IsNullOrWhiteSpace(skpbh))
                     {
                         logger.Info("bw.Skpbh为空");
                         return null;
                     }
-                    arg = skpbh + (ConfigFileHelper.IsNewBW2(strPath) ? "_V2.dat" : ".dat");
+                    dbFileName = skpbh + (ConfigFileHelper.IsNewBW2(strPath) ? "_V2.dat" : ".dat");
                 }
-                catch (Exception ex2)
+                catch (Exception ex)
                 {
-                    logger.Error($"Message: {ex2.Message}{Environment.NewLine}StackTrace: {ex2.StackTrace}{Environment.NewLine}InnerException: {ex2.InnerException}");
+                    logger.Error($"Message: {ex.Message}{Environment.NewLine}StackTrace: {ex.StackTrace}{Environment.NewLine}InnerException: {ex.InnerException}");
                     return null;
                 }
 
-                if (arg != null)
+                if (dbFileName != null)
                 {
-                    string text2 = strPath + strNsrsbh + "\\" + arg;
-                    logger.Info(string.Format("BWDbFilePath:{0}", text2));
-                    return text2;
+                    string bwDbFilePath = strPath + strNsrsbh + "\\" + dbFileName;
+                    logger.Info(string.Format("BWDbFilePath:{0}", bwDbFilePath));
+                    return bwDbFilePath;
                 }
 
                 return "";
@@ -197,14 +194,14 @@ namespace peldavik.windows.dzfp.Common.Helpers
                 return null;
             }
 
-            string text = FindDBFile(softFolder, nsrsbh);
-            if (text == "")
+            string dbFilePath = FindDBFile(softFolder, nsrsbh);
+            if (dbFilePath == "")
             {
                 logger.Info("GetFirstOfflineKPRQ findDBFile failed");
                 return null;
             }
 
-            string offlineTime = ModelData.GetOfflineTime(text);
+            string offlineTime = ModelData.GetOfflineTime(dbFilePath);
             if (offlineTime == "")
             {
                 return null;
