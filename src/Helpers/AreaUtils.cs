@@ -19,7 +19,7 @@ namespace peldavik.windows.dzfp.Common.Helpers
                 return "北京";
             }
             int len = nsrsbh.Length;
-            string code = "";
+            string name = "";
             // Lookup is by the whole ID, so only exact matches are special-cased.
             if (SPECIAL_NSRSBH.ContainsKey(nsrsbh))
             {
@@ -31,27 +31,27 @@ namespace peldavik.windows.dzfp.Common.Helpers
             }
             if (len == 15)
             {
-                code = AreaCodeEnum.getNameByCode(nsrsbh.Substring(0, 4));
+                name = AreaCodeEnum.getNameByCode(nsrsbh.Substring(0, 4));
             }
             else if (len == 18)
             {
                 // Example: for "91440300…", Substring(2,4) is "4403", which gives 深圳.
-                code = AreaCodeEnum.getNameByCode(nsrsbh.Substring(2, 4));
-                if (string.IsNullOrEmpty(code))
+                name = AreaCodeEnum.getNameByCode(nsrsbh.Substring(2, 4));
+                if (string.IsNullOrEmpty(name))
                 {
-                    code = AreaCodeEnum.getNameByCode(nsrsbh.Substring(0, 4));
+                    name = AreaCodeEnum.getNameByCode(nsrsbh.Substring(0, 4));
                 }
             }
             else if (len == 20)
             {
-                code = AreaCodeEnum.getNameByCode(nsrsbh.Substring(0, 4));
+                name = AreaCodeEnum.getNameByCode(nsrsbh.Substring(0, 4));
             }
-            if (string.IsNullOrEmpty(code))
+            if (string.IsNullOrEmpty(name))
             {
                 return "北京"; //未取到区域名称默认返回北京，兼容发票区域字段没传值工具校验通不过
             }
 
-            return code;
+            return name;
 
         }
 
