@@ -66,10 +66,10 @@ namespace peldavik.windows.dzfp.Common.Helpers
         // 安装包没有配置文件时使用
         public static void InitConfig()
         {
-            var configFile = ConfigFolder();
-            if (!Directory.Exists(configFile))
+            var configFolder = ConfigFolder();
+            if (!Directory.Exists(configFolder))
             {
-                Directory.CreateDirectory(configFile);
+                Directory.CreateDirectory(configFolder);
             }
             else
             {
@@ -98,9 +98,9 @@ namespace peldavik.windows.dzfp.Common.Helpers
             // GetAll. An empty list yields null without Max ever running, because the predicate is
             // never called.
             var latestV2InvoiceSettingFile = invoiceSettingList.FirstOrDefault(p => p.CreationTime == invoiceSettingList.Max(q => q.CreationTime));
-            var latestV2ClientDbFile = networksettingList.FirstOrDefault(p => p.CreationTime == networksettingList.Max(q => q.CreationTime));
+            var latestNetworkSettingFile = networksettingList.FirstOrDefault(p => p.CreationTime == networksettingList.Max(q => q.CreationTime));
             var latestV2UserinfoFile = userinfoList.FirstOrDefault(p => p.CreationTime == userinfoList.Max(q => q.CreationTime));
-            var latest3V2ClientDbFile = clientdbList.FirstOrDefault(p => p.CreationTime == clientdbList.Max(q => q.CreationTime));
+            var latestClientDbFile = clientdbList.FirstOrDefault(p => p.CreationTime == clientdbList.Max(q => q.CreationTime));
             var latestenableSettingFile = enableSettingList.FirstOrDefault(p => p.CreationTime == enableSettingList.Max(q => q.CreationTime));
             var latestremainLimitWarnFile = remainLimitWarnList.FirstOrDefault(p => p.CreationTime == remainLimitWarnList.Max(q => q.CreationTime));
 
@@ -108,27 +108,27 @@ namespace peldavik.windows.dzfp.Common.Helpers
             {
                 // File.Copy is called without overwrite; the target folder was created just above,
                 // so none of these targets exist yet.
-                File.Copy(latestV2InvoiceSettingFile.FullName, configFile + "invoiceSetting.json");
+                File.Copy(latestV2InvoiceSettingFile.FullName, configFolder + "invoiceSetting.json");
             }
-            if (latestV2ClientDbFile != null)
+            if (latestNetworkSettingFile != null)
             {
-                File.Copy(latestV2ClientDbFile.FullName, configFile + "networksetting.json");
+                File.Copy(latestNetworkSettingFile.FullName, configFolder + "networksetting.json");
             }
             if (latestV2UserinfoFile != null)
             {
-                File.Copy(latestV2UserinfoFile.FullName, configFile + "userinfo.json");
+                File.Copy(latestV2UserinfoFile.FullName, configFolder + "userinfo.json");
             }
-            if (latest3V2ClientDbFile != null)
+            if (latestClientDbFile != null)
             {
-                File.Copy(latest3V2ClientDbFile.FullName, configFile + "clientdb.dll");
+                File.Copy(latestClientDbFile.FullName, configFolder + "clientdb.dll");
             }
             if (latestenableSettingFile != null)
             {
-                File.Copy(latestenableSettingFile.FullName, configFile + "enableSetting.json");
+                File.Copy(latestenableSettingFile.FullName, configFolder + "enableSetting.json");
             }
             if (latestremainLimitWarnFile != null)
             {
-                File.Copy(latestremainLimitWarnFile.FullName, configFile + "remainLimitWarn.json");
+                File.Copy(latestremainLimitWarnFile.FullName, configFolder + "remainLimitWarn.json");
             }
         }
 
