@@ -37,7 +37,7 @@ namespace peldavik.windows.dzfp.Common.Helpers
 
         private static readonly string enableSetting = "enableSetting.json";
 
-        private static readonly string PrinterLTConfit = "printerLtConfig.json";
+        private static readonly string PrinterLTConfig = "printerLtConfig.json";
 
         private static readonly string RemainLimitWarnJson = "remainLimitWarn.json";
 

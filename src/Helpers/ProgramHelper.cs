@@ -200,7 +200,7 @@ namespace peldavik.windows.dzfp.Common.Helpers
             //添加转义符
             args = args.Replace("\\", "\\\\").Replace("\"", "\\\"");
 
-            startInfo.Arguments = (args);
+            startInfo.Arguments = args;
             startInfo.UseShellExecute = true;
             if (Environment.OSVersion.Version.Major > 5)
             {
